@@ -90,6 +90,9 @@ namespace ContextMenu {
                 // GetResponse throws on a timeout, a refused connection or an error status, so any
                 // of these returns false and the caller falls back to starting the helper.
                 WebResponse response = httpWebRequest.GetResponse();
+                // Closed, so the connection goes back to the pool: an open response holds one of the
+                // two that a host process has, and the third click would time out.
+                response.Close();
                 return true;
             } catch (Exception) {
             }

@@ -113,7 +113,7 @@ namespace talvalix {
 				    streamWriter.Write(json);
 				}
 				
-				req.GetResponse();
+				req.GetResponse().Close();
 				return true;
 			} catch (Exception) {
 				return false;
