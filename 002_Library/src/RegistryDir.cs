@@ -61,8 +61,8 @@ namespace Library
 		public static RegistryKey GetCtxMenu()
 		{
 			// Applies to every file type in Explorer; writing under ClassesRoot can fail without
-			// the needed rights.
-			return Registry.ClassesRoot.OpenSubKey(@"*\shell\Mitanix", true);
+			// the needed rights. CreateSubKey makes the key on first use and otherwise opens it.
+			return Registry.ClassesRoot.CreateSubKey(@"*\shell\Mitanix");
 		}
 
 		/// <summary>
