@@ -120,10 +120,10 @@ namespace ContextMenu {
 
         private static Image base64ToImage(string base64String) {
             byte[] imageBytes = Convert.FromBase64String(base64String);
-            using (MemoryStream ms = new MemoryStream(imageBytes, 0, imageBytes.Length)) {
-                ms.Write(imageBytes, 0, imageBytes.Length);
-                return Image.FromStream(ms, true);
-            }
+            // Not disposed: the image may read from this stream for as long as the image lives.
+            MemoryStream ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
+            ms.Write(imageBytes, 0, imageBytes.Length);
+            return Image.FromStream(ms, true);
         }
     }
 }
