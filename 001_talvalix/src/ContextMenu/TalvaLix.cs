@@ -51,7 +51,11 @@ namespace ContextMenu {
                         };
                         var image64 = entry.Value<string>("image64");
                         if (!string.IsNullOrEmpty(image64)) {
-                            deviceItem.Image = base64ToImage(image64);
+                            // An unreadable image is skipped; the item is listed without it.
+                            try {
+                                deviceItem.Image = base64ToImage(image64);
+                            } catch (Exception) {
+                            }
                         }
                         deviceItem.Click += (sender, args) => {
                             try {
