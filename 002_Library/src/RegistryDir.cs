@@ -201,7 +201,10 @@ namespace Library
 		/// </summary>
 		public static string GetWindowsPlatform()
 		{
-			return Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion").GetValue("ProductName").ToString();
+			using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
+			{
+				return key.GetValue("ProductName").ToString();
+			}
 		}
     }
 }

@@ -43,9 +43,11 @@ namespace Library
 		{
 			try
 			{
-				return Registry.CurrentUser
-					.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\User Shell Folders", true)
-					.GetValue("{374DE290-123F-4565-9164-39C4925E467B}").ToString();
+				using (var key = Registry.CurrentUser
+					.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\User Shell Folders", true))
+				{
+					return key.GetValue("{374DE290-123F-4565-9164-39C4925E467B}").ToString();
+				}
 			}
 			catch (System.Exception e)
 			{
@@ -65,7 +67,10 @@ namespace Library
 			string osFullName = "Windows";
 			try
 			{
-				osFullName = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion").GetValue("ProductName").ToString();
+				using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
+				{
+					osFullName = key.GetValue("ProductName").ToString();
+				}
 			}
 			catch (Exception) { }
 
