@@ -32,13 +32,14 @@ namespace talvalix {
 			
 			List<Dict> devices = null;
 			try {
-				var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software", true);
-				var pb = key.CreateSubKey("Mitanix");
-				// The per-user "talvalix" value holds a JSON array of device objects; each device
-				// is read for "name", an optional "image64" icon and "iden".
-				var jsonDevices = pb.GetValue("talvalix").ToString();
-				JavaScriptSerializer serializer = new JavaScriptSerializer();
-				devices = serializer.Deserialize<List<Dict>>(jsonDevices);
+				using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software", true))
+				using (var pb = key.CreateSubKey("Mitanix")) {
+					// The per-user "talvalix" value holds a JSON array of device objects; each device
+					// is read for "name", an optional "image64" icon and "iden".
+					var jsonDevices = pb.GetValue("talvalix").ToString();
+					JavaScriptSerializer serializer = new JavaScriptSerializer();
+					devices = serializer.Deserialize<List<Dict>>(jsonDevices);
+				}
 			} catch (Exception) {
 				return menu;
 			}
