@@ -66,10 +66,15 @@ public class LibraryTests {
 
     [Fact]
     public void DownloadsFolderComesFromTheShellFolderElseTheProfile() {
-        var folders = Registry.CurrentUser.CreateSubKey(ShellFolders);
-        folders.SetValue(Downloads, "/data/downloads");
+        // Each change goes through a handle of its own: in Mono's registry, a handle left open
+        // stops seeing the key's store once another writable handle to it is closed.
+        using (var folders = Registry.CurrentUser.CreateSubKey(ShellFolders)) {
+            folders.SetValue(Downloads, "/data/downloads");
+        }
         Assert.Equal("/data/downloads", SystemUtils.GetDownloadsFolder());
-        folders.DeleteValue(Downloads);
+        using (var folders = Registry.CurrentUser.CreateSubKey(ShellFolders)) {
+            folders.DeleteValue(Downloads);
+        }
         var printed = new StringWriter();
         var console = Console.Out;
         Console.SetOut(printed);

@@ -141,7 +141,10 @@ namespace Library
 		/// <param name="value">The value.</param>
 		public static void Set(string key, string value)
 		{
-			Get().SetValue(key, value);
+			using (var appKey = Get())
+			{
+				appKey.SetValue(key, value);
+			}
 		}
 
 		/// <summary>
@@ -151,14 +154,17 @@ namespace Library
 		/// <returns>System.String.</returns>
 		public static string Get(string key)
 		{
-			var value = Get().GetValue(key);
-			// Missing values come back as null rather than throwing, so callers must check.
-			if (value == null)
+			using (var appKey = Get())
 			{
-				return null;
-			}
+				var value = appKey.GetValue(key);
+				// Missing values come back as null rather than throwing, so callers must check.
+				if (value == null)
+				{
+					return null;
+				}
 
-			return value.ToString();
+				return value.ToString();
+			}
 		}
 
 		/// <summary>
@@ -167,8 +173,12 @@ namespace Library
 		/// <returns>RegistryKey.</returns>
 		public static RegistryKey Get()
 		{
-			// CreateSubKey creates the app key on first use and otherwise opens it writable.
-			return Registry.CurrentUser.OpenSubKey("Software", true).CreateSubKey("Mitanix");
+			// CreateSubKey creates the app key on first use and otherwise opens it writable; the
+			// Software key is closed once it has, and the caller closes the app key.
+			using (var software = Registry.CurrentUser.OpenSubKey("Software", true))
+			{
+				return software.CreateSubKey("Mitanix");
+			}
 		}
 
 		/// <summary>
