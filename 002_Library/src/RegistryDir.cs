@@ -173,8 +173,8 @@ namespace Library
 		/// <returns>RegistryKey.</returns>
 		public static RegistryKey Get()
 		{
-			// CreateSubKey creates the app key on first use and otherwise opens it writable; the
-			// Software key is closed once it has, and the caller closes the app key.
+			// CreateSubKey creates the app key on first use and otherwise opens it writable. The
+			// Software key is closed on return; the caller closes the app key.
 			using (var software = Registry.CurrentUser.OpenSubKey("Software", true))
 			{
 				return software.CreateSubKey("Mitanix");
