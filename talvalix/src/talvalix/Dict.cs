@@ -4,7 +4,7 @@ using System;
 
 namespace talvalix {
 	public class Dict : Dictionary<string, object> {
-		public static new JavaScriptSerializer Serializer = new JavaScriptSerializer();
+		public static JavaScriptSerializer Serializer = new JavaScriptSerializer();
 
 		/// <summary>
 		/// Expects the value to be a Dictionary&lt;string, object&gt;, the shape
@@ -19,7 +19,7 @@ namespace talvalix {
 			return d;
 		}
 		
-		public new object get (string key) { return base[key]; }
+		public object get (string key) { return base[key]; }
 		
 		public object Set (string key, object obj) {
 			return base[key] = obj;
@@ -34,7 +34,7 @@ namespace talvalix {
 				try {
 					if(ContainsKey(key)) return get(key).ToString();
 					return "";
-				} catch (Exception e) {
+				} catch (Exception) {
 					return "";
 				}
 			}
