@@ -33,10 +33,10 @@ namespace talvalix {
 			List<Dict> devices = null;
 			try {
 				using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software", true))
-				using (var pb = key.CreateSubKey("Mitanix")) {
+				using (var appKey = key.CreateSubKey("Mitanix")) {
 					// The per-user "talvalix" value holds a JSON array of device objects; each device
 					// is read for "name", an optional "image64" icon and "iden".
-					var jsonDevices = pb.GetValue("talvalix").ToString();
+					var jsonDevices = appKey.GetValue("talvalix").ToString();
 					JavaScriptSerializer serializer = new JavaScriptSerializer();
 					devices = serializer.Deserialize<List<Dict>>(jsonDevices);
 				}
@@ -77,8 +77,7 @@ namespace talvalix {
 			// end, which Image.FromStream tolerates.
 			MemoryStream mStream = new MemoryStream(imageBytes, 0, imageBytes.Length);
 			mStream.Write(imageBytes, 0, imageBytes.Length);
-			Image retImg = Image.FromStream(mStream, true);
-			return retImg;
+			return Image.FromStream(mStream, true);
 		}
 		
 		private void PickTarget (Dict target) {
@@ -109,9 +108,7 @@ namespace talvalix {
 
 				using (var streamWriter = new StreamWriter(req.GetRequestStream()))
 				{
-				    string json = data.ToJson();
-
-				    streamWriter.Write(json);
+				    streamWriter.Write(data.ToJson());
 				}
 				
 				req.GetResponse().Close();
@@ -124,13 +121,13 @@ namespace talvalix {
 		
 		private void startApp (string filePath, Dict target) {
 			var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software", true);
-			var pb = key.CreateSubKey("Mitanix");
-			string exe = pb.GetValue("exe_path").ToString();
+			var appKey = key.CreateSubKey("Mitanix");
+			string exe = appKey.GetValue("exe_path").ToString();
 
-			Process showargs = new Process();
-			showargs.StartInfo.FileName = exe;
-			showargs.StartInfo.Arguments = " --iden " + target["iden"] + " --file \"" + filePath + "\"";
-			showargs.Start();
+			Process process = new Process();
+			process.StartInfo.FileName = exe;
+			process.StartInfo.Arguments = " --iden " + target["iden"] + " --file \"" + filePath + "\"";
+			process.Start();
 		}
 	}
 }
