@@ -27,18 +27,18 @@ namespace ContextMenu {
             // If the registry value is not a JSON array of objects, the flyout is dropped and an
             // empty menu is returned instead of an error reaching the file browser.
             try {
-                createMenu(flyout);
+                addTargets(flyout);
                 menu.Items.Add(flyout);
             } catch (Exception) {
             }
             return menu;
         }
 
-        private void createMenu(ToolStripMenuItem flyout) {
+        private void addTargets(ToolStripMenuItem flyout) {
             // Without a stored list, the flyout is still shown, with no targets.
-            var menuItems = Library.RegistryDir.Get("ContextMenu");
-            if (menuItems != null) {
-                var targets = JArray.Parse(menuItems.ToString());
+            var targetsJson = Library.RegistryDir.Get("ContextMenu");
+            if (targetsJson != null) {
+                var targets = JArray.Parse(targetsJson);
                 foreach (JObject entry in targets) {
                     var name = entry.Value<string>("name") ?? "";
                     // A name of "-" marks a separator. A missing name gives an item with blank
