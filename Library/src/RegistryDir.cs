@@ -201,8 +201,7 @@ namespace Library
 		/// </summary>
 		public static string GetWindowsVersion()
 		{
-			// Throws if the key or value is missing; GetOsName wraps the same read with a
-			// fallback.
+			// Throws if the key or value is missing.
 			return Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion").GetValue("CurrentVersion").ToString();
 		}
 
