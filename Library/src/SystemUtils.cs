@@ -67,10 +67,7 @@ namespace Library
 			string osFullName = "Windows";
 			try
 			{
-				using (var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
-				{
-					osFullName = key.GetValue("ProductName").ToString();
-				}
+				osFullName = RegistryDir.GetWindowsPlatform();
 			}
 			catch (Exception) { }
 
